@@ -340,6 +340,71 @@ namespace DirMap {
         }
 
 		/// <summary>
+		/// Makes the path box, the list and the map in the same place under it, and the map's
+		/// drawing buffers, which Form1 keeps; runs once, like pFileInfo.Build.
+		/// </summary>
+		public void Build() {
+			if (built) {
+				return;
+			}
+			built = true;
+			tbCurrentDir = new TextBox();
+			pList = new Panel();
+			lvDirContent = new ListView();
+			Nom = new ColumnHeader();
+			Taille = new ColumnHeader();
+			il = new ImageList();
+			pMap = new pGraphicalNav();
+
+			// pNav
+			this.Parent = parent;
+			this.Size = parent.Size;
+			this.Visible = false;
+
+			// tbCurrentDir
+			tbCurrentDir.Bounds = new Rectangle(0, 0, 240, 20);
+			tbCurrentDir.ReadOnly = true;
+			tbCurrentDir.Parent = this;
+
+			// il: folder, card and file, the indexes that UpdateListView sets
+			il.Images.Add((System.Drawing.Image)resources.GetObject("dossier"));
+			il.Images.Add((System.Drawing.Image)resources.GetObject("carte"));
+			il.Images.Add((System.Drawing.Image)resources.GetObject("fichier"));
+			bGoIn = (Bitmap)resources.GetObject("go_in");
+
+			// pList
+			pList.Bounds = new Rectangle(0, 20, 240, 248);
+			pList.Parent = this;
+
+			// lvDirContent
+			Nom.Text = "Name";
+			Nom.Width = 160;
+			Taille.Text = "Size";
+			Taille.Width = 76;
+			Taille.TextAlign = HorizontalAlignment.Right;
+			lvDirContent.Bounds = new Rectangle(0, 0, pList.Width, pList.Height);
+			lvDirContent.View = View.Details;
+			lvDirContent.FullRowSelect = true;
+			lvDirContent.Columns.Add(Nom);
+			lvDirContent.Columns.Add(Taille);
+			lvDirContent.SmallImageList = il;
+			lvDirContent.SelectedIndexChanged += new EventHandler(parent.lvDirContent_SelectedIndexChanged);
+			lvDirContent.Parent = pList;
+			SetFont(settings.Font());
+
+			// pMap
+			pMap.Bounds = pList.Bounds;
+			pMap.Paint += new PaintEventHandler(parent.pMap_Paint);
+			pMap.MouseDown += new MouseEventHandler(parent.pMap_MouseDown);
+			pMap.Parent = this;
+
+			// The plain map is drawn in bm, the cushion map in bmEx, both the size of pMap.
+			parent.bm = new Bitmap(pMap.ClientSize.Width, pMap.ClientSize.Height);
+			parent.bmEx = new OpenNETCF.Drawing.BitmapEx(pMap.ClientSize.Width, pMap.ClientSize.Height);
+			parent.Rectangle_bmEx = new Rectangle(0, 0, parent.bmEx.Width, parent.bmEx.Height);
+		}
+
+		/// <summary>
 		/// Unknown size names fall back to the small font, same as "Small".
 		/// </summary>
 		public void SetFont(string size) {

@@ -174,6 +174,9 @@ namespace DirMap
             tb.Parent = this;
 
             tb.ImageList = il;
+            // The device showed the toolbar in its menu bar, under a 240 x 268 client area.
+            tb.Dock = DockStyle.Bottom;
+            this.ClientSize = new System.Drawing.Size(240, 268 + tb.Height);
             tb.ButtonClick += new ToolBarButtonClickEventHandler(tb_ButtonClick);
 
             tbbOptions.ImageIndex = 0;

@@ -56,5 +56,15 @@ namespace GalleBex
 			   Color.FromArgb(0xC0C0C0),
 			   Color.FromArgb(0x400040)
 			};
+
+        /// <summary>
+        /// FromArgb(0xRRGGBB) leaves the alpha at 0, which GDI+ draws as nothing: every colour is
+        /// made opaque here, before any brush or pen is made from it.
+        /// </summary>
+        static AvailableColors()
+        {
+            for (int i = 0; i < m_lColor.Length; i++)
+                m_lColor[i] = Color.FromArgb(255, m_lColor[i]);
+        }
         }
     }

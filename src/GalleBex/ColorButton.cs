@@ -46,10 +46,6 @@ namespace GalleBex
             m_ColorPalette.CloseUp += new EventHandler(OnColorPickerCloseUp);
             m_ColorPalette.ValueChanged += new EventHandler(OnColorPickerValueChanged);
 
-            // Create Double buffering
-            m_bmp = new Bitmap(Width, Height);
-            m_graphics = Graphics.FromImage(m_bmp);
-
             // Create Frame
             m_penFrame = new Pen(SystemColors.WindowFrame);
         }
@@ -57,7 +53,13 @@ namespace GalleBex
         protected override void OnPaint(PaintEventArgs e)
         {
             // Painting goes into the bitmap first and is then copied in one step. Together with
-            // the empty OnPaintBackground, this avoids flicker.
+            // the empty OnPaintBackground, this avoids flicker. The buffer is made at the button's
+            // size here: in the constructor the control is still 0 x 0.
+            if (m_bmp == null || m_bmp.Size != Size)
+            {
+                m_bmp = new Bitmap(Width, Height);
+                m_graphics = Graphics.FromImage(m_bmp);
+            }
             m_graphics.Clear(BackColor);
 
             // Frame and current selection
@@ -226,6 +228,35 @@ namespace GalleBex
 
         public event EventHandler CloseUp = null;
         public event EventHandler ValueChanged = null;
+
+        public ColorPalette()
+        {
+            this_Width = Const.ControlWidth;
+            this_Height = Const.ControlHeight;
+            Size = new Size(this_Width, this_Height);
+            Visible = false;
+
+            // Double buffering
+            m_bmp = new Bitmap(Const.ControlWidth, Const.ControlHeight);
+            m_graphics = Graphics.FromImage(m_bmp);
+
+            // Title bar, its caption, and the round close button at its right end, around the
+            // cross that DrawTitre draws
+            m_brushTitreBack = new SolidBrush(SystemColors.ActiveCaption);
+            m_brushTitreFront = new SolidBrush(SystemColors.ActiveCaptionText);
+            m_fontCaption = new Font(Const.FontName, Const.FontSize, FontStyle.Bold);
+            m_brushCaptionText = new SolidBrush(SystemColors.ActiveCaptionText);
+            int juste = 6;
+            m_rcCloseButton = new Rectangle(Const.ControlWidth - Const.TitreHeight + juste, juste,
+                Const.TitreHeight - 2 * juste, Const.TitreHeight - 2 * juste);
+
+            // Pens for the hover outline, its erasing, the frame, the cross and the selection
+            m_penHoverBox = new Pen(SystemColors.Highlight);
+            m_penBack = new Pen(BackColor);
+            m_penFrame = new Pen(SystemColors.WindowFrame);
+            m_penCroix = new Pen(SystemColors.ActiveCaption, 2);
+            m_penBlack = new Pen(Color.Black);
+        }
 
         public int Value
         {
