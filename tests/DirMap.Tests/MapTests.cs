@@ -84,11 +84,6 @@ public class MapTests
         Application.DoEvents();
     }
 
-    static int Static(string name)
-    {
-        return (int)typeof(Form1).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-    }
-
     [Fact]
     public void TapSelectsATileAndTheGoInIconOpensTheFolder()
     {
@@ -96,17 +91,17 @@ public class MapTests
         {
             item song = Tile(app, "song.mp3");
             Tap(app, song._X + song._L / 2, song._Y + song._H / 2);
-            Assert.Equal(app.Items.IndexOf(song), Static("al_selected_item"));
+            Assert.Equal(app.Items.IndexOf(song), (int)app.Get("al_selected_item"));
             Assert.True(app.Button(3).Enabled);
 
-            Tap(app, Static("menuX") + 2, Static("menuY") + 2);
-            Assert.Equal(-1, Static("al_selected_item"));
+            Tap(app, (int)app.Get("menuX") + 2, (int)app.Get("menuY") + 2);
+            Assert.Equal(-1, (int)app.Get("al_selected_item"));
             Assert.False(app.Button(3).Enabled);
 
             item docs = Tile(app, "docs\\");
             Tap(app, docs._X + docs._L / 2, docs._Y + docs._H / 2);
             Assert.False(app.Button(3).Enabled);
-            Tap(app, Static("GoInX") + 1, Static("GoInY") + 1);
+            Tap(app, (int)app.Get("GoInX") + 1, (int)app.Get("GoInY") + 1);
             Assert.Equal(TestApp.Win(app.Tree) + "docs\\", app.Nav.tbCurrentDir.Text);
             Assert.Single(app.Items);
         }
