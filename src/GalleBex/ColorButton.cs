@@ -116,15 +116,9 @@ namespace GalleBex
                 pt.Y = this.TopLevelControl.ClientRectangle.Height - m_ColorPalette.this_Height;
             }
 
-            // Each tap toggles the palette: it is shown if hidden and hidden if shown.
+            // Each tap toggles the palette: it is shown if hidden and hidden if shown. The
+            // palette's own Display raises CloseUp, which OnColorPickerCloseUp passes on.
             m_ColorPalette.Display(!m_ColorPalette.Visible, pt.X, pt.Y, BackColor, ForeColor);
-			
-            // The palette's own Display already raises CloseUp. This raises it a second time, from
-            // the button, when the palette has just been hidden.
-            if ( ! m_ColorPalette.Visible && CloseUp != null)
-            {
-                CloseUp(this, EventArgs.Empty);
-            }
         }
 
         public void HideColorPalette()
@@ -415,9 +409,10 @@ namespace GalleBex
 		   
             Point pt = GetColorCellPosition(iIndex);
             // Erasing is done by redrawing the outline in the background pen instead of repainting
-            // the whole control.
-            g.DrawRectangle(draw ? m_penHoverBox : m_penBack, pt.X - 2, pt.Y - 2, Const.w_palette + 3, Const.h_palette + 3);
-            g.DrawRectangle(draw ? m_penHoverBox : m_penBack, pt.X - 1, pt.Y - 1, Const.w_palette + 1, Const.h_palette + 1);
+            // the whole control; the current colour's cell gets its black selection outline back.
+            Pen penErase = (iIndex == m_curColor) ? m_penBlack : m_penBack;
+            g.DrawRectangle(draw ? m_penHoverBox : penErase, pt.X - 2, pt.Y - 2, Const.w_palette + 3, Const.h_palette + 3);
+            g.DrawRectangle(draw ? m_penHoverBox : penErase, pt.X - 1, pt.Y - 1, Const.w_palette + 1, Const.h_palette + 1);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
