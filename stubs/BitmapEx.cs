@@ -70,13 +70,16 @@ namespace OpenNETCF.Drawing
         }
     }
 
-    public class GraphicsEx
+    /// <summary>
+    /// Drawing on a control's surface, held from FromControl until Dispose.
+    /// </summary>
+    public class GraphicsEx : IDisposable
     {
-        private readonly Control control;
+        private readonly Graphics graphics;
 
         private GraphicsEx(Control control)
         {
-            this.control = control;
+            graphics = control.CreateGraphics();
         }
 
         public static GraphicsEx FromControl(Control control)
@@ -86,9 +89,13 @@ namespace OpenNETCF.Drawing
 
         public void DrawImage(BitmapEx image, int x, int y)
         {
-            using (Graphics g = control.CreateGraphics())
             using (Bitmap bmp = image.ToBitmap())
-                g.DrawImage(bmp, x, y);
+                graphics.DrawImage(bmp, x, y);
+        }
+
+        public void Dispose()
+        {
+            graphics.Dispose();
         }
     }
 }

@@ -606,7 +606,8 @@ namespace DirMap
                 return;
 
             if (settings.Cushion())
-                OpenNETCF.Drawing.GraphicsEx.FromControl(panelNav.pMap).DrawImage(bmEx, 0, 0);
+                using (OpenNETCF.Drawing.GraphicsEx gx = OpenNETCF.Drawing.GraphicsEx.FromControl(panelNav.pMap))
+                    gx.DrawImage(bmEx, 0, 0);
 
             else
                 e.Graphics.DrawImage(bm, e.ClipRectangle, e.ClipRectangle, GraphicsUnit.Pixel);
@@ -620,8 +621,8 @@ namespace DirMap
                 // The outline is drawn one pixel outside the tile, in the gap that DisplayRow left
                 // around it.
                 if (itm._X > 0 && itm._Y > 0 && itm._L > 0 && itm._H > 0)
-                    e.Graphics.DrawRectangle(new System.Drawing.Pen(AvailableColors.m_lColor[settings.ColorSelected()]),
-                        new Rectangle(itm._X - 1, itm._Y - 1, itm._L + 1, itm._H + 1));
+                    using (System.Drawing.Pen pSelected = new System.Drawing.Pen(AvailableColors.m_lColor[settings.ColorSelected()]))
+                        e.Graphics.DrawRectangle(pSelected, new Rectangle(itm._X - 1, itm._Y - 1, itm._L + 1, itm._H + 1));
 
                 e.Graphics.FillRectangle(sbWhite, menuX, menuY, menuDeltaX, menuDeltaY);
                 e.Graphics.DrawRectangle(pBlack, menuX, menuY, menuDeltaX, menuDeltaY);
@@ -914,6 +915,8 @@ namespace DirMap
 
             if (settings.Cushion() == true)
                 bmEx.UnlockBits(bd);
+            else
+                dc.Dispose();
         }
 
         private result squarify(Graphics dc, int next_indice, int indice1, int w, double coef, 

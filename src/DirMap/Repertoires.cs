@@ -260,7 +260,7 @@ namespace DirMap
 						if (one._pere==indice)
 						{
 							// Strips the trailing backslash so the name compares equal to
-							// DirectoryInfo.Name.
+							// DirectoryInfo.Name, in any case, as the device's file system does.
 							special=one._short_name.Substring(0,one._short_name.LastIndexOf("\\"));
 							found = i;
 							break;
@@ -276,7 +276,7 @@ namespace DirMap
 				foreach(DirectoryInfo dii in subdi)
 				{
 
-					if ((found>=0) && (dii.Name==special))
+					if ((found>=0) && (String.Compare(dii.Name,special,true)==0))
 					{
 						AL.Add(found);
 					}
