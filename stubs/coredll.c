@@ -1,5 +1,5 @@
 /*
- * Stand-in for Windows CE's coredll.dll: the five registry functions that GalleBex.my imports
+ * Stand-in for Windows CE's coredll.dll: the five registry functions that GalleBex.Registry imports
  * and the GetFileAttributes that the folder scans call.
  *
  * The registry is one plain-text file, read at each call and written at each change, at the

@@ -254,17 +254,17 @@ namespace DirMap {
 			// The extension key's default value names the file class, and that class key's default
 			// value holds the readable type, so two look-ups are needed; the label stays empty if
 			// either key is missing.
-			uint hKey = GalleBex.my.ok(GalleBex.my.rk.ClassesRoot, fi.Extension);
+			uint hKey = GalleBex.Registry.OpenKey(GalleBex.Registry.RootKey.ClassesRoot, fi.Extension);
 			if (hKey != 0) {
-				string sKeyTemp = GalleBex.my.rs(hKey, "");
+				string sKeyTemp = GalleBex.Registry.ReadString(hKey, "");
 				// The extension key is closed before the second look-up, once its value has been
 				// read.
-				GalleBex.my.lk(hKey);
+				GalleBex.Registry.CloseKey(hKey);
 				if (sKeyTemp != "") {
-					uint hKeyType = GalleBex.my.ok(GalleBex.my.rk.ClassesRoot, sKeyTemp);
+					uint hKeyType = GalleBex.Registry.OpenKey(GalleBex.Registry.RootKey.ClassesRoot, sKeyTemp);
 					if (hKeyType != 0) {
-						lblValType.Text = GalleBex.my.rs(hKeyType, "");		
-						GalleBex.my.lk(hKeyType);
+						lblValType.Text = GalleBex.Registry.ReadString(hKeyType, "");		
+						GalleBex.Registry.CloseKey(hKeyType);
 					}
 				}
 			}

@@ -436,26 +436,26 @@ namespace DirMap
 		{
 			uint hk;
 
-			hk=my.ok(my.rk.LocalMachine,registry_key);
+			hk=Registry.OpenKey(Registry.RootKey.LocalMachine,registry_key);
 			if (hk==0)
 			{
-				hk=my.ck(my.rk.LocalMachine,registry_key);
+				hk=Registry.CreateKey(Registry.RootKey.LocalMachine,registry_key);
 			}
-			my.ws(hk,pn,pv);
-			my.lk(hk);
+			Registry.WriteString(hk,pn,pv);
+			Registry.CloseKey(hk);
 		}
 
 		private void SetParameter(string pn, int pv)
 		{
 			uint hk;
 
-			hk=my.ok(my.rk.LocalMachine,registry_key);
+			hk=Registry.OpenKey(Registry.RootKey.LocalMachine,registry_key);
 			if (hk==0)
 			{
-				hk=my.ck(my.rk.LocalMachine,registry_key);
+				hk=Registry.CreateKey(Registry.RootKey.LocalMachine,registry_key);
 			}
-			my.wi(hk,pn,pv);
-			my.lk(hk);
+			Registry.WriteInt(hk,pn,pv);
+			Registry.CloseKey(hk);
 		}
 
 		/// <summary>
@@ -465,13 +465,13 @@ namespace DirMap
 		{
 			uint hk;
 
-			hk=my.ok(my.rk.LocalMachine,registry_key);
+			hk=Registry.OpenKey(Registry.RootKey.LocalMachine,registry_key);
 			if (hk==0)
 			{
 				return "";
 			}
-			string pv = my.rs(hk,pn);
-			my.lk(hk);
+			string pv = Registry.ReadString(hk,pn);
+			Registry.CloseKey(hk);
 			return pv;
 		}
 
@@ -483,13 +483,13 @@ namespace DirMap
 		{
 			uint hk;
 
-			hk=my.ok(my.rk.LocalMachine,registry_key);
+			hk=Registry.OpenKey(Registry.RootKey.LocalMachine,registry_key);
 			if (hk==0)
 			{
 				return -1;
 			}
-			int pv = my.ri(hk,pn);
-			my.lk(hk);
+			int pv = Registry.ReadInt(hk,pn);
+			Registry.CloseKey(hk);
 			return pv;
 		}
 	}

@@ -56,12 +56,12 @@ public class ScreensTests
         {
             string path = app.File("notes.txt", 1536);
             File.SetAttributes(path, FileAttributes.ReadOnly);
-            uint key = my.ck(my.rk.ClassesRoot, ".txt");
-            my.ws(key, "", "txtfile");
-            my.lk(key);
-            key = my.ck(my.rk.ClassesRoot, "txtfile");
-            my.ws(key, "", "Text Document");
-            my.lk(key);
+            uint key = Registry.CreateKey(Registry.RootKey.ClassesRoot, ".txt");
+            Registry.WriteString(key, "", "txtfile");
+            Registry.CloseKey(key);
+            key = Registry.CreateKey(Registry.RootKey.ClassesRoot, "txtfile");
+            Registry.WriteString(key, "", "Text Document");
+            Registry.CloseKey(key);
             app.Start();
             app.Select("notes.txt");
             app.Click(3);
