@@ -416,7 +416,7 @@ namespace DirMap {
 					lvDirContent.Font = parent.Font_9F_Regular;
 					break;
 				case "Large":
-					lvDirContent.Font = parent.Font_975F_Regular;
+					lvDirContent.Font = parent.Font_1125F_Regular;
 					break;
 				default:
 					lvDirContent.Font = parent.Font_825F_Regular;

@@ -26,7 +26,7 @@ namespace DirMap
 
         public System.Drawing.Font Font_825F_Regular = null;
         public System.Drawing.Font Font_9F_Regular = null;
-        public System.Drawing.Font Font_975F_Regular = null;
+        public System.Drawing.Font Font_1125F_Regular = null;
 
         public System.Drawing.Font Font_9F_Bold = null;
         public System.Drawing.Font Font_18F_Bold = null;
@@ -108,7 +108,7 @@ namespace DirMap
 
             Font_825F_Regular = new System.Drawing.Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular);
             Font_9F_Regular = new System.Drawing.Font("Microsoft Sans Serif", 9f, FontStyle.Regular);
-            Font_975F_Regular = new System.Drawing.Font("Microsoft Sans Serif", 11.25f, FontStyle.Regular);
+            Font_1125F_Regular = new System.Drawing.Font("Microsoft Sans Serif", 11.25f, FontStyle.Regular);
 
             Font_9F_Bold = new System.Drawing.Font("Century Gothic", 9f, FontStyle.Bold);
             Font_18F_Bold = new System.Drawing.Font("Century Gothic", 18f, FontStyle.Bold);

@@ -77,7 +77,7 @@ public class OptionsTests
             Assert.Equal(1, Screen(app));
             Assert.True(app.Nav.Visible);
             Assert.Equal(new[] { "big.dat 3000 2" }, app.Rows());
-            Assert.Same(app.Form.Font_975F_Regular, app.List.Font);
+            Assert.Same(app.Form.Font_1125F_Regular, app.List.Font);
         }
     }
 
