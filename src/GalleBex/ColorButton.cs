@@ -365,25 +365,24 @@ namespace GalleBex
                 return -1;
             }
 
-            // Despite their names, i_lig holds the column computed from x and i_col holds the row
-            // computed from y. The returned index is row * 7 + column.
-            int i_lig = (x - Const.x_palette) / Const.dx_palette;
-            int i_col = (y - Const.y_palette) / Const.dy_palette;
+            // The column comes from x and the row from y; the returned index is row * 7 + column.
+            int i_col = (x - Const.x_palette) / Const.dx_palette;
+            int i_lig = (y - Const.y_palette) / Const.dy_palette;
 
             // Points in the 6 px gap between cells give -1, so only taps on a cell itself select a
             // colour. An x past the last column can still return an index of 42 or more, which
             // callers range-check.
-            if (x > Const.x_palette + (i_lig * Const.dx_palette) + Const.w_palette)
+            if (x > Const.x_palette + (i_col * Const.dx_palette) + Const.w_palette)
             {
                 return -1;
             }
 
-            if (y > Const.y_palette + (i_col * Const.dy_palette) + Const.h_palette)
+            if (y > Const.y_palette + (i_lig * Const.dy_palette) + Const.h_palette)
             {
                 return -1;
             }
 
-            return i_col * Const.nbcol_palette + i_lig;
+            return i_lig * Const.nbcol_palette + i_col;
         }
 
         private void DrawCurSelection(Graphics g)
@@ -401,16 +400,15 @@ namespace GalleBex
 
         private void DrawHoverSelection(Graphics g, int index, bool draw)
         {
-            Int32 iIndex = index;
-            if (iIndex < 0 || iIndex >= AvailableColors.m_lColor.Length)
+            if (index < 0 || index >= AvailableColors.m_lColor.Length)
             {
                 return;
             }
 		   
-            Point pt = GetColorCellPosition(iIndex);
+            Point pt = GetColorCellPosition(index);
             // Erasing is done by redrawing the outline in the background pen instead of repainting
             // the whole control; the current colour's cell gets its black selection outline back.
-            Pen penErase = (iIndex == m_curColor) ? m_penBlack : m_penBack;
+            Pen penErase = (index == m_curColor) ? m_penBlack : m_penBack;
             g.DrawRectangle(draw ? m_penHoverBox : penErase, pt.X - 2, pt.Y - 2, Const.w_palette + 3, Const.h_palette + 3);
             g.DrawRectangle(draw ? m_penHoverBox : penErase, pt.X - 1, pt.Y - 1, Const.w_palette + 1, Const.h_palette + 1);
         }
