@@ -26,9 +26,8 @@ namespace GalleBex
 
         private static int new_done = 0;
         /// <summary>
-        /// This size must match AvailableColors.m_lColor.Length, because the fill loop writes one
-        /// brush per colour.
+        /// One brush per colour, as the fill loop writes them.
         /// </summary>
-        private static SolidBrush[] m_lBrush = new SolidBrush[42];
+        private static SolidBrush[] m_lBrush = new SolidBrush[AvailableColors.m_lColor.Length];
     }
 }

@@ -7,9 +7,8 @@ namespace GalleBex
     {
         /// <summary>
         /// There are 42 entries, which fill the 7 x 6 grid of the colour palette exactly. The index
-        /// into this array is the colour value that ColorButton and ColorPalette store.
-        /// AvailableBrushes allocates exactly this many brushes, so adding a colour means resizing
-        /// that array too.
+        /// into this array is the colour value that ColorButton and ColorPalette store, and
+        /// AvailableBrushes makes one brush for each.
         /// </summary>
         public static Color[] m_lColor = new Color[]
 			{
