@@ -236,9 +236,7 @@ namespace DirMap
                 UpdateMapView();
             }
 
-            string f = rep.ComputeFullPath(current_indice);
-
-            panelNav.tbCurrentDir.Text = f;
+            panelNav.tbCurrentDir.Text = rep.ComputeFullPath(current_indice);
 
             Cursor.Current = Cursors.Default;
         }
@@ -872,7 +870,7 @@ namespace DirMap
 
                 // coef converts bytes to pixel area for the space still free. Example: a 200x100
                 // area holding 1,000,000 bytes gives coef = 0.02 pixels per byte.
-                double coef = (double)((w_C*h_C)/(double)total) ;
+                double coef = (w_C*h_C)/(double)total;
 
                 // Items are sorted, so a zero-size item means every remaining one is empty too;
                 // the loop stops here, which also avoids a zero total. Items not laid out keep
@@ -895,8 +893,7 @@ namespace DirMap
                     w = h_C;
                 }
 
-                int in1 = -1;
-                result rslt = squarify(dc, indice, in1, w, coef, x, y, w_C, h_C, dir);
+                result rslt = squarify(dc, indice, -1, w, coef, x, y, w_C, h_C, dir);
                 indice = rslt._new_display_indice;
                 if (indice < al.Count)
                 {
@@ -1139,8 +1136,8 @@ namespace DirMap
             if (y_deb + dy >= bmEx.Height)
                 return;
 
-            // Brightness offset shared by the clamp at 1072 and the add-back at 1114; the two must
-            // stay equal.
+            // Brightness offset shared by the clamp below and the add-back in the pixel loop; the
+            // two must stay equal.
             int percent = 40;
             int w2 = bmEx.Width / 2;
             int h2 = bmEx.Height / 2;
@@ -1150,9 +1147,9 @@ namespace DirMap
             int delta_byte = bd.Stride - bd.Width * 3;
             int pos = 0;
 
-            int lr_R = System.Convert.ToInt16(fg.R) - percent;
-            int lr_G = System.Convert.ToInt16(fg.G) - percent;
-            int lr_B = System.Convert.ToInt16(fg.B) - percent;
+            int lr_R = fg.R - percent;
+            int lr_G = fg.G - percent;
+            int lr_B = fg.B - percent;
             lr_R = System.Math.Max(0, lr_R);
             lr_G = System.Math.Max(0, lr_G);
             lr_B = System.Math.Max(0, lr_B);

@@ -147,7 +147,7 @@ namespace DirMap
 					// The attribute is read without the trailing backslash that every stored name
 					// carries.
 					FileInfo fi = new FileInfo(t);
-					if((int)(fi.Attributes & FileAttributes.Temporary) == (int)FileAttributes.Temporary)
+					if((fi.Attributes & FileAttributes.Temporary) == FileAttributes.Temporary)
 					{
 						rep._temporary = 1;
 					}
