@@ -27,16 +27,16 @@ namespace DirMap
       Label lbFont;
       ComboBox cbFont;
       TabPage tpTreeMap;
-      Label lbGeneral4;
+      Label lbListView;
       PictureBox pbSepar3;
       public GalleBex.ColorButton bColorSelected, bColorFolder, bColorApplication, bColorImage, bColorArchive, bColorOffice, bColorMultimedia, bColorOther;
       Label lbColorSelected, lbColorFolder, lbColorApplication, lbColorImage,lbColorArchive, lbColorOffice, lbColorMultimedia, lbColorOther;
-      Label lbGeneral5;
+      Label lbMapView;
       PictureBox pbSepar4;
       CheckBox cbCushion;
       TabPage tpAbout;
       PictureBox pbIcon;
-      Label label1, label2, label5;
+      Label lbVersion, lbAuthor, lbWebSite;
       
       Form1 parent;
       Settings settings;
@@ -93,7 +93,7 @@ namespace DirMap
          // Third tab: Colors
          tpTreeMap = new TabPage();
          
-         lbGeneral4 = new Label();
+         lbListView = new Label();
          pbSepar3 = new PictureBox();
          bColorSelected = new GalleBex.ColorButton();
          bColorFolder = new GalleBex.ColorButton();
@@ -112,7 +112,7 @@ namespace DirMap
          lbColorMultimedia = new Label();
          lbColorOther = new Label();
         
-         lbGeneral5 = new Label();
+         lbMapView = new Label();
          pbSepar4 = new PictureBox();
          cbCushion = new CheckBox();
                  
@@ -120,9 +120,9 @@ namespace DirMap
          tpAbout = new TabPage();
          
          pbIcon = new PictureBox();
-         label1 = new Label();
-         label2 = new Label();
-         label5 = new Label();
+         lbVersion = new Label();
+         lbAuthor = new Label();
+         lbWebSite = new Label();
          
          pBlack = new Pen(Color.Black);
 
@@ -206,11 +206,11 @@ namespace DirMap
          tpList.Text = "List/Map";
          tpList.Parent = tcOptions;
          
-         lbGeneral4.Bounds = new Rectangle(8, 8, 224, 16);
-         lbGeneral4.Text = "List view";
-         lbGeneral4.Font = parent.Font_9F_Bold;
-         lbGeneral4.ForeColor = System.Drawing.SystemColors.ActiveCaption;
-         lbGeneral4.Parent = tpList;
+         lbListView.Bounds = new Rectangle(8, 8, 224, 16);
+         lbListView.Text = "List view";
+         lbListView.Font = parent.Font_9F_Bold;
+         lbListView.ForeColor = System.Drawing.SystemColors.ActiveCaption;
+         lbListView.Parent = tpList;
 
          pbSepar3.Bounds = new Rectangle(0, 24, 240, 1);
          pbSepar3.Image = (System.Drawing.Image)(resources.GetObject("separ"));
@@ -244,11 +244,11 @@ namespace DirMap
          cbFont.Parent = tpList;
          cbFont.SelectedValueChanged += new EventHandler(cbFont_SelectedValueChanged);
          
-         lbGeneral5.Bounds = new Rectangle(8, 108, 224, 16);
-         lbGeneral5.Text = "Map view";
-         lbGeneral5.Font = parent.Font_9F_Bold;
-         lbGeneral5.ForeColor = System.Drawing.SystemColors.ActiveCaption;
-         lbGeneral5.Parent = tpList;
+         lbMapView.Bounds = new Rectangle(8, 108, 224, 16);
+         lbMapView.Text = "Map view";
+         lbMapView.Font = parent.Font_9F_Bold;
+         lbMapView.ForeColor = System.Drawing.SystemColors.ActiveCaption;
+         lbMapView.Parent = tpList;
 
          pbSepar4.Bounds = new Rectangle(0, 124, 240, 1);
          pbSepar4.Image = (System.Drawing.Image)(resources.GetObject("separ"));
@@ -361,21 +361,21 @@ namespace DirMap
          
          g.Dispose();
 
-         label1.Bounds = new Rectangle(48, 8, width1+10, 32);
-         label1.Font = parent.Font_18F_Bold;
-         label1.Text = parent.DirMapVersion;
-         label1.Parent = tpAbout;
+         lbVersion.Bounds = new Rectangle(48, 8, width1+10, 32);
+         lbVersion.Font = parent.Font_18F_Bold;
+         lbVersion.Text = parent.DirMapVersion;
+         lbVersion.Parent = tpAbout;
          
-         label2.Bounds = new Rectangle(48, 40, width1+1, 16);
-         label2.Font = parent.Font_9F_Regular;
-         label2.Text = "JC.Tools";
-         label2.TextAlign = ContentAlignment.TopCenter;
-         label2.Parent = tpAbout;
+         lbAuthor.Bounds = new Rectangle(48, 40, width1+1, 16);
+         lbAuthor.Font = parent.Font_9F_Regular;
+         lbAuthor.Text = "JC.Tools";
+         lbAuthor.TextAlign = ContentAlignment.TopCenter;
+         lbAuthor.Parent = tpAbout;
 
-         label5.Bounds = new Rectangle(48, 96, 224, 16);
-         label5.Font = parent.Font_9F_Regular;
-         label5.Text = "http://www.author-site.example";
-         label5.Parent = tpAbout;
+         lbWebSite.Bounds = new Rectangle(48, 96, 224, 16);
+         lbWebSite.Font = parent.Font_9F_Regular;
+         lbWebSite.Text = "http://www.author-site.example";
+         lbWebSite.Parent = tpAbout;
          }
          
       /// <summary>

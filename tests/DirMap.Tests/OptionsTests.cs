@@ -35,7 +35,7 @@ public class OptionsTests
             Assert.True(((CheckBox)Control(app, "cbCushion")).Checked);
             Assert.Equal(3, options.bColorFolder.Value);
             Assert.Equal(new[] { false, false, false, false }, Flags(options));
-            Assert.Equal("DirMap 1.6", ((Label)Control(app, "label1")).Text);
+            Assert.Equal("DirMap 1.6", ((Label)Control(app, "lbVersion")).Text);
 
             Change(options, () => TestApp.Tap((CheckBox)Control(app, "cbROM")), true, false, false, false);
             Assert.True(settings.ShowFilesInROM());
